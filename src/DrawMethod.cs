@@ -1,0 +1,6 @@
+public enum DrawMethod
+{
+    StandardCube,
+    Flattened,
+    Special
+}
