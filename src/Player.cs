@@ -155,7 +155,7 @@ public class Player : Entity
 			}
 			if (this.movement == Vector2.zero)
 			{
-				string dir = string.Empty;
+				string dir = Controls.dir;
 				if (this.up)
 				{
 					dir = "up";

@@ -673,7 +673,7 @@ public class World
             }
 
             SetBlockRaw(x, y, z, Block.AIR);
-            RebuildFaces(x, y, z, 1, topY, 1);
+            RebuildFaces(x, y, z, 1, topY - y + 1, 1);
         }
 
         return new[] { collected, topY };

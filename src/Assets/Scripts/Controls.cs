@@ -33,6 +33,7 @@ public class Controls : MonoBehaviour {
 	public static string dir = string.Empty;
 
 	public void ButtonDown(string button) {
+		dir = button;
 	}
 
 	public void ButtonUp(string button) {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.Advertisements;
+using UnityEngine.UI;
 using System.IO;
 using System;
 using System.Threading;
@@ -108,6 +109,7 @@ public class MainMenu : MonoBehaviour {
 		string strSecs = ""+secs;
 		if (strSecs.Length <= 1)
 			strSecs = "0" + strSecs;
+		TimeDisplayObject.GetComponent<Text>().text = mins + ":" + strSecs;
 	}
 
 	void Update() {

@@ -122,7 +122,7 @@ public class MiniChunk {
 						int ao3;
 						int ao4;
 						int semi=thisBlock.semiTransparent ? 1 : 0;
-						if(thisBlock.drawMethod==DrawMethod.Cube){
+						if(thisBlock.drawMethod==DrawMethod.StandardCube){
 							p1=new Vector3(ix,iy,iz);
 							p2=new Vector3(ix,iy,iz+1);
 							p3=new Vector3(ix,iy+1,iz);
