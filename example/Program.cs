@@ -102,7 +102,7 @@ public static class Program {
 		}
 		ParameterInfo[] parameters = method.GetParameters();
 		object[] args = parameters.Length == 0 ? new object[0] : new object[] { Convert.ChangeType(arg, parameters[0].ParameterType, CultureInfo.InvariantCulture) };
-		method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, args, null);
+		Engine.Send(behaviour, methodName, args);
 	}
 
 	static void Screen() {

@@ -83,7 +83,8 @@ namespace UnityEngine {
 			return list;
 		}
 
-		static void Send(MonoBehaviour b, string message, params object[] args) {
+		// Sends a message as Unity does: an exception is logged and the loop goes on.
+		public static void Send(MonoBehaviour b, string message, params object[] args) {
 			if (!objects.Contains(b.gameObject)) {
 				return;
 			}
@@ -94,7 +95,11 @@ namespace UnityEngine {
 				messages[key] = method;
 			}
 			if (method != null && method.GetParameters().Length == args.Length) {
-				method.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null);
+				try {
+					method.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null);
+				} catch (Exception e) {
+					Debug.Log(e);
+				}
 			}
 		}
 	}
