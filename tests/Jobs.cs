@@ -123,6 +123,10 @@ public partial class GameTests {
 		World.SetBlockRaw(515, 41, 552, Block.STONE);
 		Run("hold W 100");
 		Assert.Equal(552f - Player.local.width, Player.local.pos.z, 3);
+		Run("click Canvas ButtonDown down", "frames 20");
+		Assert.True(Player.local.pos.z < 550.5f);
+		Run("click Canvas ButtonUp down", "frames 30");
+		Assert.Equal(0f, Player.local.vel.z, 1);
 	}
 
 	[Fact]
