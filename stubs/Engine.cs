@@ -132,7 +132,6 @@ namespace UnityEngine {
 	}
 
 	public enum KeyCode {
-		None,
 		Space,
 		W,
 		A,
@@ -148,7 +147,6 @@ namespace UnityEngine {
 	public enum TouchPhase {
 		Began,
 		Moved,
-		Stationary,
 		Ended
 	}
 

@@ -11,9 +11,9 @@ namespace UnityEngine {
 		}
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			GameObject copy = Copy(original as GameObject ?? ((Component)original).gameObject, null);
+			GameObject copy = Copy((GameObject)original, null);
 			copy.transform.position = position;
-			return original is Component ? copy.GetComponent(original.GetType()) : copy;
+			return copy;
 		}
 
 		static GameObject Copy(GameObject original, Transform parent) {
@@ -35,10 +35,6 @@ namespace UnityEngine {
 		}
 
 		public static void Destroy(Object obj) {
-			if (obj is Component) {
-				((Component)obj).gameObject.components.Remove((Component)obj);
-				return;
-			}
 			GameObject go = (GameObject)obj;
 			go.transform.SetParent(null);
 			Engine.Remove(go);
@@ -68,13 +64,9 @@ namespace UnityEngine {
 		}
 
 		public T GetComponent<T>() where T : Component {
-			return (T)GetComponent(typeof(T));
-		}
-
-		public Component GetComponent(Type type) {
 			foreach (Component c in components) {
-				if (type.IsInstanceOfType(c)) {
-					return c;
+				if (c is T) {
+					return (T)c;
 				}
 			}
 			return null;
