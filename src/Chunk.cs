@@ -48,12 +48,14 @@ public class Chunk {
 					bottom = edge >= 1f ? chunkHeight : 32 - Mathf.FloorToInt((1f - edge) * 16f);
 				}
 				for (int y = 0; y < chunkHeight; y++) {
-					Block block = Block.AIR;
-					if (y >= bottom && y < surface - 3) {
+					Block block;
+					if (y < bottom || y > surface) {
+						block = Block.AIR;
+					} else if (y < surface - 3) {
 						block = Block.STONE;
-					} else if (y >= bottom && y < surface) {
+					} else if (y < surface) {
 						block = biome.underBlock;
-					} else if (y >= bottom && y == surface) {
+					} else {
 						block = biome.surfaceBlock;
 					}
 					blocks[x, y, z] = block.id;

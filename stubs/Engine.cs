@@ -56,14 +56,12 @@ namespace UnityEngine {
 		}
 
 		public static void Pause() {
-			foreach (MonoBehaviour b in Behaviours(false)) {
-				Send(b, "OnApplicationPause", true);
-			}
+			Send("OnApplicationPause", true);
 		}
 
-		static void Send(string message) {
+		static void Send(string message, params object[] args) {
 			foreach (MonoBehaviour b in Behaviours(false)) {
-				Send(b, message);
+				Send(b, message, args);
 			}
 		}
 
