@@ -34,10 +34,10 @@ public static class Program {
 				Frames(int.Parse(w[1]), null);
 				break;
 			case "hold":
-				KeyCode key = Enum.Parse<KeyCode>(w[1]);
-				Input.keysDown.Add(key);
-				Frames(int.Parse(w[2]), () => Input.keysHeld.Add(key));
-				Input.keysHeld.Remove(key);
+				KeyCode[] keys = Array.ConvertAll(w[1..^1], Enum.Parse<KeyCode>);
+				Input.keysDown.UnionWith(keys);
+				Frames(int.Parse(w[^1]), () => Input.keysHeld.UnionWith(keys));
+				Input.keysHeld.ExceptWith(keys);
 				break;
 			case "mouse":
 				Input.mousePosition = new Vector3(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture), 0);
@@ -107,9 +107,13 @@ public static class Program {
 
 	static void Screen() {
 		Console.WriteLine("scene " + Engine.sceneName);
+		string panels = "panels:";
 		foreach (GameObject go in Engine.objects) {
 			if (!go.activeInHierarchy) {
 				continue;
+			}
+			if (go.GetComponents<Component>().Length == 1) {
+				panels += " " + go.name;
 			}
 			string name = (go.transform.parent == null ? "" : go.transform.parent.gameObject.name + "/") + go.name;
 			Text text = go.GetComponent<Text>();
@@ -125,6 +129,7 @@ public static class Program {
 				Console.WriteLine(name + ": button" + (button.interactable ? "" : " (disabled)"));
 			}
 		}
+		Console.WriteLine(panels);
 		if (Player.local != null) {
 			Console.WriteLine("player " + Player.local.pos + " yaw " + Player.local.yaw.ToString("F2", CultureInfo.InvariantCulture)
 				+ " pitch " + Player.local.pitch.ToString("F2", CultureInfo.InvariantCulture) + (Controls.alive ? " alive" : " dead"));

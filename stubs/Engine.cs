@@ -120,7 +120,7 @@ namespace UnityEngine {
 
 	public static class Application {
 		public static RuntimePlatform platform = RuntimePlatform.WindowsEditor;
-		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "skyblock");
+		public static string persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "skyblock");
 	}
 
 	public static class Debug {

@@ -72,6 +72,10 @@ namespace UnityEngine {
 			return null;
 		}
 
+		public T[] GetComponents<T>() where T : Component {
+			return components.FindAll(c => c is T).ConvertAll(c => (T)c).ToArray();
+		}
+
 		public T AddComponent<T>() where T : Component {
 			return (T)AddComponent(typeof(T));
 		}
