@@ -123,7 +123,7 @@ public class Raycast
 		float num7 = (num - origin.x) / dir.x;
 		float num8 = origin.y + dir.y * num7;
 		float num9 = origin.z + dir.z * num7;
-		if ((num8 >= num3 && num8 <= num4) || (num8 >= num4 && num8 <= num3))
+		if (num7 >= 0f && ((num8 >= num3 && num8 <= num4) || (num8 >= num4 && num8 <= num3)))
 		{
 			if ((num9 >= num5 && num9 <= num6) || (num9 >= num6 && num9 <= num5))
 			{
@@ -135,7 +135,7 @@ public class Raycast
 		float num10 = (num2 - origin.x) / dir.x;
 		float num11 = origin.y + dir.y * num10;
 		float num12 = origin.z + dir.z * num10;
-		if ((num11 >= num3 && num11 <= num4) || (num11 >= num4 && num11 <= num3))
+		if (num10 >= 0f && ((num11 >= num3 && num11 <= num4) || (num11 >= num4 && num11 <= num3)))
 		{
 			if ((num12 >= num5 && num12 <= num6) || (num12 >= num6 && num12 <= num5))
 			{
@@ -147,7 +147,7 @@ public class Raycast
 		float num13 = (num3 - origin.y) / dir.y;
 		float num14 = origin.x + dir.x * num13;
 		float num15 = origin.z + dir.z * num13;
-		if ((num14 >= num && num14 <= num2) || (num14 >= num2 && num14 <= num))
+		if (num13 >= 0f && ((num14 >= num && num14 <= num2) || (num14 >= num2 && num14 <= num)))
 		{
 			if ((num15 >= num5 && num15 <= num6) || (num15 >= num6 && num15 <= num5))
 			{
@@ -159,7 +159,7 @@ public class Raycast
 		float num16 = (num4 - origin.y) / dir.y;
 		float num17 = origin.x + dir.x * num16;
 		float num18 = origin.z + dir.z * num16;
-		if ((num17 >= num && num17 <= num2) || (num17 >= num2 && num17 <= num))
+		if (num16 >= 0f && ((num17 >= num && num17 <= num2) || (num17 >= num2 && num17 <= num)))
 		{
 			if ((num18 >= num5 && num18 <= num6) || (num18 >= num6 && num18 <= num5))
 			{
@@ -171,7 +171,7 @@ public class Raycast
 		float num19 = (num5 - origin.z) / dir.z;
 		float num20 = origin.y + dir.y * num19;
 		float num21 = origin.x + dir.x * num19;
-		if ((num20 >= num3 && num20 <= num4) || (num20 >= num4 && num20 <= num3))
+		if (num19 >= 0f && ((num20 >= num3 && num20 <= num4) || (num20 >= num4 && num20 <= num3)))
 		{
 			if ((num21 >= num && num21 <= num2) || (num21 >= num2 && num21 <= num))
 			{
@@ -183,7 +183,7 @@ public class Raycast
 		float num22 = (num6 - origin.z) / dir.z;
 		float num23 = origin.y + dir.y * num22;
 		float num24 = origin.x + dir.x * num22;
-		if ((num23 >= num3 && num23 <= num4) || (num23 >= num4 && num23 <= num3))
+		if (num22 >= 0f && ((num23 >= num3 && num23 <= num4) || (num23 >= num4 && num23 <= num3)))
 		{
 			if ((num24 >= num && num24 <= num2) || (num24 >= num2 && num24 <= num))
 			{

@@ -478,8 +478,8 @@ public class World
         var playerChunkX = (int)(Player.local.pos.x / Chunk.chunkWidth);
         var playerChunkZ = (int)(Player.local.pos.z / Chunk.chunkWidth);
         var minX = (int)Mathf.Clamp(playerChunkX - viewDistance, 0f, chunks.GetLength(0));
-        var maxX = (int)Mathf.Clamp(playerChunkX + viewDistance, 0f, chunks.GetLength(0));
-        var minZ = (int)Mathf.Clamp(playerChunkZ - viewDistance + 1, 0f, chunks.GetLength(1));
+        var maxX = (int)Mathf.Clamp(playerChunkX + viewDistance + 1, 0f, chunks.GetLength(0));
+        var minZ = (int)Mathf.Clamp(playerChunkZ - viewDistance, 0f, chunks.GetLength(1));
         var maxZ = (int)Mathf.Clamp(playerChunkZ + viewDistance + 1, 0f, chunks.GetLength(1));
         for (var i = minX; i < maxX; i++)
         {
@@ -673,6 +673,7 @@ public class World
             }
 
             SetBlockRaw(x, y, z, Block.AIR);
+            CalculateHeightColumn(x, z);
             RebuildFaces(x, y, z, 1, topY - y + 1, 1);
         }
 

@@ -81,6 +81,17 @@ public partial class GameTests {
 
 	[Fact]
 	public void J06_SavedWorldLoadsBack() {
+		Chunk[,] world = World.chunks;
+		World.chunks = new Chunk[2, 2];
+		for (int i = 0; i < 4; i++) {
+			World.chunks[i / 2, i % 2] = new Chunk(i / 2, i % 2) { isGenerated = true, blockData = new byte[Chunk.chunkWidth, Chunk.chunkHeight, Chunk.chunkWidth] };
+		}
+		World.chunks[1, 1].blockData[0, 0, 0] = 5;
+		MainMenu.SaveGame();
+		WaitForSave();
+		MainMenu.LoadGame();
+		Assert.Equal(5, World.chunks[1, 1].blockData[0, 0, 0]);
+		World.chunks = world;
 		Player.local.pos = new Vector3(520.5f, 45, 540.5f);
 		Player.local.vel = new Vector3(1, 2, 3);
 		Player.local.yaw = 1.2f;
@@ -88,11 +99,11 @@ public partial class GameTests {
 		Inventory.SetAmount(Block.GLASS, 7);
 		World.SetBlock(520, 60, 540, Block.GLASS);
 		MainMenu.SaveGame();
-		WaitForSave();
 		Player.local.pos = Vector3.zero;
 		Player.local.yaw = 0;
 		Inventory.SetAmount(Block.GLASS, 0);
 		World.SetBlock(520, 60, 540, Block.AIR);
+		WaitForSave();
 		Loading.PrepareWorld();
 		Assert.Equal("(520.50, 45.00, 540.50)", Player.local.pos.ToString());
 		Assert.Equal("(1.00, 2.00, 3.00)", Player.local.vel.ToString());
@@ -154,9 +165,10 @@ public partial class GameTests {
 	[Fact]
 	public void J10_MiningBreaksTheAimedBlockIntoTheInventory() {
 		Stage(0, AIM_PITCH);
-		World.SetBlockRaw(515, 41, 550, Block.DIRT);
+		World.SetBlock(515, 41, 550, Block.DIRT);
 		Run("hold RightControl 1");
 		Assert.Equal(Block.AIR, World.GetBlock(515, 41, 550));
+		Assert.Equal(40, World.chunks[32, 34].heightMap[515 % Chunk.chunkWidth, 550 % Chunk.chunkWidth]);
 		Assert.Equal(1, Inventory.GetAmount(Block.DIRT));
 		Assert.Equal(Block.DIRT, Inventory.order[1]);
 		Run("frames 1");

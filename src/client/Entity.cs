@@ -187,7 +187,7 @@ public class Entity {
 												newPos = pos + (vel * delta);
 												newPos.y = y + 1 + b.offset2.y;
 												onGround = true;
-												lastSafePos = new Vector3(x, y, z); //used to teleport you out of void
+												lastSafePos = new Vector3(pos.x, newPos.y, pos.z); //used to teleport you out of void
 												continue;
 											}
 										}
@@ -259,7 +259,7 @@ public class Entity {
 					if (i == 0) {
 						highestY = y + block.collisionBounds[0].end.y;
 					}
-					for (int j = 1; j < block.collisionBounds.Length; j++) {
+					for (int j = 0; j < block.collisionBounds.Length; j++) {
 						Bounds bounds = block.collisionBounds[j];
 						if (y + bounds.end.y > highestY) {
 							highestY = y + bounds.end.y;
@@ -297,7 +297,7 @@ public class Entity {
 					if (i == 0) {
 						highestY = y + block.collisionBounds[0].end.y;
 					}
-					for (int j = 1; j < block.collisionBounds.Length; j++) {
+					for (int j = 0; j < block.collisionBounds.Length; j++) {
 						Bounds bounds = block.collisionBounds[j];
 						if (y + bounds.end.y > highestY) {
 							highestY = y + bounds.end.y;
@@ -392,7 +392,7 @@ public class Entity {
 	public static void UpdateEveryFrameAllEntities(float delta) {
 		for (int i = 0; i < World.entities.Count; i++) {
 			if (World.entities[i].shouldBeRemoved == false) {
-				World.entities[i].UpdateEveryFrame(Time.fixedDeltaTime);
+				World.entities[i].UpdateEveryFrame(delta);
 			}
 		}
 

@@ -186,7 +186,7 @@ public class MainMenu : MonoBehaviour {
 				savingGame = true;
 				Thread sgT = new Thread (DoActualSaveGame);
 				sgT.Priority = System.Threading.ThreadPriority.Lowest;
-				sgT.Start ();
+				sgT.Start (Serialize ());
 				return true;
 			} else {
 				Debug.Log ("Couldn't save game, game already saving!");
@@ -195,8 +195,9 @@ public class MainMenu : MonoBehaviour {
 		}
 	}
 
-	private static void DoActualSaveGame() {
+	private static void DoActualSaveGame(object data) {
 		lock (saveGameLock) {
+			try {
 			Debug.Log ("Saving Game: " + file);
 			if (!Directory.Exists (filePath)) {
 				Directory.CreateDirectory (filePath);
@@ -204,15 +205,17 @@ public class MainMenu : MonoBehaviour {
 			if (File.Exists (tempFile)) {
 				File.Delete (tempFile);
 			}
-			File.WriteAllBytes (tempFile, Serialize ());
+			File.WriteAllBytes (tempFile, (byte[])data);
 			System.IO.File.Delete (file);
 			System.IO.File.Move (tempFile, file);
 			System.IO.File.WriteAllBytes (tempFile, BitConverter.GetBytes(timeBeforeAdRemoval));
 			System.IO.File.Delete (fileGeneral);
 			System.IO.File.Move (tempFile, fileGeneral);
 
-			savingGame = false;
 			Debug.Log ("Game Saved");
+			} finally {
+				savingGame = false;
+			}
 		}
 	}
 
@@ -224,7 +227,7 @@ public class MainMenu : MonoBehaviour {
 
 	private static byte[] Serialize() {
 		//Create data array
-		int bytesSize =	(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth * Chunk.chunkHeight + 12)) +
+		int bytesSize =	(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth * Chunk.chunkHeight + 12) * 2) + //blocks and blockData
 						(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth + 8 + 1)) +
 						(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth + 8 + 1)) +
 						65536;
