@@ -227,7 +227,14 @@ public class MainMenu : MonoBehaviour {
 
 	private static byte[] Serialize() {
 		//Create data array
-		int bytesSize =	(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth * Chunk.chunkHeight + 12) * 2) + //blocks and blockData
+		int blockDataChunks = 0;
+		foreach (Chunk chunk in World.chunks) {
+			if (chunk != null && chunk.blockData != null) {
+				blockDataChunks++;
+			}
+		}
+		int bytesSize =	(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth * Chunk.chunkHeight + 12)) +
+						(blockDataChunks * (Chunk.chunkWidth * Chunk.chunkWidth * Chunk.chunkHeight + 12)) +
 						(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth + 8 + 1)) +
 						(World.chunks.GetLength(0) * World.chunks.GetLength(1) * (Chunk.chunkWidth * Chunk.chunkWidth + 8 + 1)) +
 						65536;
