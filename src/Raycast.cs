@@ -25,184 +25,184 @@ public class Raycast
 
 	public static Raycast CastOld(Vector3 origin, Vector3 dir, float rad)
 	{
-		int num = Mathf.FloorToInt(origin.x);
-		int num2 = Mathf.FloorToInt(origin.y);
-		int num3 = Mathf.FloorToInt(origin.z);
-		float x = dir.x;
-		float y = dir.y;
-		float z = dir.z;
-		int num4 = (int)Mathf.Sign(x);
-		int num5 = (int)Mathf.Sign(y);
-		int num6 = (int)Mathf.Sign(z);
-		float num7 = Raycast.intbound(origin.x, x);
-		float num8 = Raycast.intbound(origin.y, y);
-		float num9 = Raycast.intbound(origin.z, z);
-		float num10 = (float)num4 / x;
-		float num11 = (float)num5 / y;
-		float num12 = (float)num6 / z;
-		Vector3 zero = Vector3.zero;
-		if (x == 0f && y == 0f && z == 0f)
+		int x = Mathf.FloorToInt(origin.x);
+		int y = Mathf.FloorToInt(origin.y);
+		int z = Mathf.FloorToInt(origin.z);
+		float dx = dir.x;
+		float dy = dir.y;
+		float dz = dir.z;
+		int stepX = (int)Mathf.Sign(dx);
+		int stepY = (int)Mathf.Sign(dy);
+		int stepZ = (int)Mathf.Sign(dz);
+		float tMaxX = Raycast.intbound(origin.x, dx);
+		float tMaxY = Raycast.intbound(origin.y, dy);
+		float tMaxZ = Raycast.intbound(origin.z, dz);
+		float tDeltaX = stepX / dx;
+		float tDeltaY = stepY / dy;
+		float tDeltaZ = stepZ / dz;
+		Vector3 face = Vector3.zero;
+		if (dx == 0f && dy == 0f && dz == 0f)
 		{
 			UnityEngine.Debug.Log("Direction is zero vector");
 			return null;
 		}
-		rad /= Mathf.Sqrt(x * x + y * y + z * z);
+		rad /= Mathf.Sqrt(dx * dx + dy * dy + dz * dz);
 		bool hit = false;
 		for (;;)
 		{
-			if (num7 < num8)
+			if (tMaxX < tMaxY)
 			{
-				if (num7 < num9)
+				if (tMaxX < tMaxZ)
 				{
-					if (num7 > rad)
+					if (tMaxX > rad)
 					{
 						break;
 					}
-					num += num4;
-					num7 += num10;
-					zero.x = (float)(-(float)num4);
-					zero.y = 0f;
-					zero.z = 0f;
+					x += stepX;
+					tMaxX += tDeltaX;
+					face.x = -stepX;
+					face.y = 0f;
+					face.z = 0f;
 				}
 				else
 				{
-					if (num9 > rad)
+					if (tMaxZ > rad)
 					{
 						break;
 					}
-					num3 += num6;
-					num9 += num12;
-					zero.x = 0f;
-					zero.y = 0f;
-					zero.z = (float)(-(float)num6);
+					z += stepZ;
+					tMaxZ += tDeltaZ;
+					face.x = 0f;
+					face.y = 0f;
+					face.z = -stepZ;
 				}
 			}
-			else if (num8 < num9)
+			else if (tMaxY < tMaxZ)
 			{
-				if (num8 > rad)
+				if (tMaxY > rad)
 				{
 					break;
 				}
-				num2 += num5;
-				num8 += num11;
-				zero.x = 0f;
-				zero.y = (float)(-(float)num5);
-				zero.z = 0f;
+				y += stepY;
+				tMaxY += tDeltaY;
+				face.x = 0f;
+				face.y = -stepY;
+				face.z = 0f;
 			}
 			else
 			{
-				if (num9 > rad)
+				if (tMaxZ > rad)
 				{
 					break;
 				}
-				num3 += num6;
-				num9 += num12;
-				zero.x = 0f;
-				zero.y = 0f;
-				zero.z = (float)(-(float)num6);
+				z += stepZ;
+				tMaxZ += tDeltaZ;
+				face.x = 0f;
+				face.y = 0f;
+				face.z = -stepZ;
 			}
-			if (World.GetBlock(num, num2, num3).raycastSolid)
+			if (World.GetBlock(x, y, z).raycastSolid)
 			{
 				hit = true;
 				break;
 			}
 		}
-		return new Raycast(zero, new Vector3((float)num, (float)num2, (float)num3), hit);
+		return new Raycast(face, new Vector3(x, y, z), hit);
 	}
 
 
 	public static Raycast LineSegmentBoxIntersection(Vector3 origin, Vector3 dir, Vector3 blockPos, Bounds bounds)
 	{
-		float num = blockPos.x + bounds.offset1.x;
-		float num2 = blockPos.x + bounds.end.x;
-		float num3 = blockPos.y + bounds.offset1.y;
-		float num4 = blockPos.y + bounds.end.y;
-		float num5 = blockPos.z + bounds.offset1.z;
-		float num6 = blockPos.z + bounds.end.z;
-		List<Raycast> list = new List<Raycast>();
-		float num7 = (num - origin.x) / dir.x;
-		float num8 = origin.y + dir.y * num7;
-		float num9 = origin.z + dir.z * num7;
-		if (num7 >= 0f && ((num8 >= num3 && num8 <= num4) || (num8 >= num4 && num8 <= num3)))
+		float minX = blockPos.x + bounds.offset1.x;
+		float maxX = blockPos.x + bounds.end.x;
+		float minY = blockPos.y + bounds.offset1.y;
+		float maxY = blockPos.y + bounds.end.y;
+		float minZ = blockPos.z + bounds.offset1.z;
+		float maxZ = blockPos.z + bounds.end.z;
+		List<Raycast> hits = new List<Raycast>();
+		float tMinX = (minX - origin.x) / dir.x;
+		float yAtMinX = origin.y + dir.y * tMinX;
+		float zAtMinX = origin.z + dir.z * tMinX;
+		if (tMinX >= 0f && ((yAtMinX >= minY && yAtMinX <= maxY) || (yAtMinX >= maxY && yAtMinX <= minY)))
 		{
-			if ((num9 >= num5 && num9 <= num6) || (num9 >= num6 && num9 <= num5))
+			if ((zAtMinX >= minZ && zAtMinX <= maxZ) || (zAtMinX >= maxZ && zAtMinX <= minZ))
 			{
-				Raycast raycast = new Raycast(new Vector3(-1f, 0f, 0f), blockPos, true);
-				raycast.distance = Vector3.Distance(origin, new Vector3(num, num8, num9));
-				list.Add(raycast);
+				Raycast minXHit = new Raycast(new Vector3(-1f, 0f, 0f), blockPos, true);
+				minXHit.distance = Vector3.Distance(origin, new Vector3(minX, yAtMinX, zAtMinX));
+				hits.Add(minXHit);
 			}
 		}
-		float num10 = (num2 - origin.x) / dir.x;
-		float num11 = origin.y + dir.y * num10;
-		float num12 = origin.z + dir.z * num10;
-		if (num10 >= 0f && ((num11 >= num3 && num11 <= num4) || (num11 >= num4 && num11 <= num3)))
+		float tMaxX = (maxX - origin.x) / dir.x;
+		float yAtMaxX = origin.y + dir.y * tMaxX;
+		float zAtMaxX = origin.z + dir.z * tMaxX;
+		if (tMaxX >= 0f && ((yAtMaxX >= minY && yAtMaxX <= maxY) || (yAtMaxX >= maxY && yAtMaxX <= minY)))
 		{
-			if ((num12 >= num5 && num12 <= num6) || (num12 >= num6 && num12 <= num5))
+			if ((zAtMaxX >= minZ && zAtMaxX <= maxZ) || (zAtMaxX >= maxZ && zAtMaxX <= minZ))
 			{
-				Raycast raycast2 = new Raycast(new Vector3(1f, 0f, 0f), blockPos, true);
-				raycast2.distance = Vector3.Distance(origin, new Vector3(num2, num11, num12));
-				list.Add(raycast2);
+				Raycast maxXHit = new Raycast(new Vector3(1f, 0f, 0f), blockPos, true);
+				maxXHit.distance = Vector3.Distance(origin, new Vector3(maxX, yAtMaxX, zAtMaxX));
+				hits.Add(maxXHit);
 			}
 		}
-		float num13 = (num3 - origin.y) / dir.y;
-		float num14 = origin.x + dir.x * num13;
-		float num15 = origin.z + dir.z * num13;
-		if (num13 >= 0f && ((num14 >= num && num14 <= num2) || (num14 >= num2 && num14 <= num)))
+		float tMinY = (minY - origin.y) / dir.y;
+		float xAtMinY = origin.x + dir.x * tMinY;
+		float zAtMinY = origin.z + dir.z * tMinY;
+		if (tMinY >= 0f && ((xAtMinY >= minX && xAtMinY <= maxX) || (xAtMinY >= maxX && xAtMinY <= minX)))
 		{
-			if ((num15 >= num5 && num15 <= num6) || (num15 >= num6 && num15 <= num5))
+			if ((zAtMinY >= minZ && zAtMinY <= maxZ) || (zAtMinY >= maxZ && zAtMinY <= minZ))
 			{
-				Raycast raycast3 = new Raycast(new Vector3(0f, -1f, 0f), blockPos, true);
-				raycast3.distance = Vector3.Distance(origin, new Vector3(num14, num3, num15));
-				list.Add(raycast3);
+				Raycast minYHit = new Raycast(new Vector3(0f, -1f, 0f), blockPos, true);
+				minYHit.distance = Vector3.Distance(origin, new Vector3(xAtMinY, minY, zAtMinY));
+				hits.Add(minYHit);
 			}
 		}
-		float num16 = (num4 - origin.y) / dir.y;
-		float num17 = origin.x + dir.x * num16;
-		float num18 = origin.z + dir.z * num16;
-		if (num16 >= 0f && ((num17 >= num && num17 <= num2) || (num17 >= num2 && num17 <= num)))
+		float tMaxY = (maxY - origin.y) / dir.y;
+		float xAtMaxY = origin.x + dir.x * tMaxY;
+		float zAtMaxY = origin.z + dir.z * tMaxY;
+		if (tMaxY >= 0f && ((xAtMaxY >= minX && xAtMaxY <= maxX) || (xAtMaxY >= maxX && xAtMaxY <= minX)))
 		{
-			if ((num18 >= num5 && num18 <= num6) || (num18 >= num6 && num18 <= num5))
+			if ((zAtMaxY >= minZ && zAtMaxY <= maxZ) || (zAtMaxY >= maxZ && zAtMaxY <= minZ))
 			{
-				Raycast raycast4 = new Raycast(new Vector3(0f, 1f, 0f), blockPos, true);
-				raycast4.distance = Vector3.Distance(origin, new Vector3(num17, num4, num18));
-				list.Add(raycast4);
+				Raycast maxYHit = new Raycast(new Vector3(0f, 1f, 0f), blockPos, true);
+				maxYHit.distance = Vector3.Distance(origin, new Vector3(xAtMaxY, maxY, zAtMaxY));
+				hits.Add(maxYHit);
 			}
 		}
-		float num19 = (num5 - origin.z) / dir.z;
-		float num20 = origin.y + dir.y * num19;
-		float num21 = origin.x + dir.x * num19;
-		if (num19 >= 0f && ((num20 >= num3 && num20 <= num4) || (num20 >= num4 && num20 <= num3)))
+		float tMinZ = (minZ - origin.z) / dir.z;
+		float yAtMinZ = origin.y + dir.y * tMinZ;
+		float xAtMinZ = origin.x + dir.x * tMinZ;
+		if (tMinZ >= 0f && ((yAtMinZ >= minY && yAtMinZ <= maxY) || (yAtMinZ >= maxY && yAtMinZ <= minY)))
 		{
-			if ((num21 >= num && num21 <= num2) || (num21 >= num2 && num21 <= num))
+			if ((xAtMinZ >= minX && xAtMinZ <= maxX) || (xAtMinZ >= maxX && xAtMinZ <= minX))
 			{
-				Raycast raycast5 = new Raycast(new Vector3(0f, 0f, -1f), blockPos, true);
-				raycast5.distance = Vector3.Distance(origin, new Vector3(num21, num20, num5));
-				list.Add(raycast5);
+				Raycast minZHit = new Raycast(new Vector3(0f, 0f, -1f), blockPos, true);
+				minZHit.distance = Vector3.Distance(origin, new Vector3(xAtMinZ, yAtMinZ, minZ));
+				hits.Add(minZHit);
 			}
 		}
-		float num22 = (num6 - origin.z) / dir.z;
-		float num23 = origin.y + dir.y * num22;
-		float num24 = origin.x + dir.x * num22;
-		if (num22 >= 0f && ((num23 >= num3 && num23 <= num4) || (num23 >= num4 && num23 <= num3)))
+		float tMaxZ = (maxZ - origin.z) / dir.z;
+		float yAtMaxZ = origin.y + dir.y * tMaxZ;
+		float xAtMaxZ = origin.x + dir.x * tMaxZ;
+		if (tMaxZ >= 0f && ((yAtMaxZ >= minY && yAtMaxZ <= maxY) || (yAtMaxZ >= maxY && yAtMaxZ <= minY)))
 		{
-			if ((num24 >= num && num24 <= num2) || (num24 >= num2 && num24 <= num))
+			if ((xAtMaxZ >= minX && xAtMaxZ <= maxX) || (xAtMaxZ >= maxX && xAtMaxZ <= minX))
 			{
-				Raycast raycast6 = new Raycast(new Vector3(0f, 0f, 1f), blockPos, true);
-				raycast6.distance = Vector3.Distance(origin, new Vector3(num24, num23, num6));
-				list.Add(raycast6);
+				Raycast maxZHit = new Raycast(new Vector3(0f, 0f, 1f), blockPos, true);
+				maxZHit.distance = Vector3.Distance(origin, new Vector3(xAtMaxZ, yAtMaxZ, maxZ));
+				hits.Add(maxZHit);
 			}
 		}
-		if (list.Count <= 0)
+		if (hits.Count <= 0)
 		{
 			return new Raycast(Vector3.zero, Vector3.zero, false);
 		}
-		Raycast result = list[0];
-		for (int num25 = 1; num25 < list.Count; num25++)
+		Raycast result = hits[0];
+		for (int i = 1; i < hits.Count; i++)
 		{
-			Raycast raycast7 = list[num25];
-			if (raycast7.distance < result.distance)
+			Raycast candidate = hits[i];
+			if (candidate.distance < result.distance)
 			{
-				result = raycast7;
+				result = candidate;
 			}
 		}
 		return result;
@@ -211,108 +211,108 @@ public class Raycast
 
 	public static Raycast Cast(Vector3 origin, Vector3 dir, float rad)
 	{
-		int num = Mathf.FloorToInt(origin.x);
-		int num2 = Mathf.FloorToInt(origin.y);
-		int num3 = Mathf.FloorToInt(origin.z);
-		if (World.GetBlock(num, num2, num3).raycastSolid)
+		int x = Mathf.FloorToInt(origin.x);
+		int y = Mathf.FloorToInt(origin.y);
+		int z = Mathf.FloorToInt(origin.z);
+		if (World.GetBlock(x, y, z).raycastSolid)
 		{
-			Raycast raycast = Raycast.LineSegmentBoxIntersection(origin, dir.normalized, new Vector3((float)num, (float)num2, (float)num3), World.GetBlock(num, num2, num3).raycastBounds);
-			if (raycast.hit)
+			Raycast cast = Raycast.LineSegmentBoxIntersection(origin, dir.normalized, new Vector3(x, y, z), World.GetBlock(x, y, z).raycastBounds);
+			if (cast.hit)
 			{
-				if (raycast.distance > rad)
+				if (cast.distance > rad)
 				{
-					raycast.hit = false;
+					cast.hit = false;
 				}
-				return raycast;
+				return cast;
 			}
 		}
-		float x = dir.x;
-		float y = dir.y;
-		float z = dir.z;
-		int num4 = (int)Mathf.Sign(x);
-		int num5 = (int)Mathf.Sign(y);
-		int num6 = (int)Mathf.Sign(z);
-		float num7 = Raycast.intbound(origin.x, x);
-		float num8 = Raycast.intbound(origin.y, y);
-		float num9 = Raycast.intbound(origin.z, z);
-		float num10 = (float)num4 / x;
-		float num11 = (float)num5 / y;
-		float num12 = (float)num6 / z;
-		Vector3 zero = Vector3.zero;
-		if (x == 0f && y == 0f && z == 0f)
+		float dx = dir.x;
+		float dy = dir.y;
+		float dz = dir.z;
+		int stepX = (int)Mathf.Sign(dx);
+		int stepY = (int)Mathf.Sign(dy);
+		int stepZ = (int)Mathf.Sign(dz);
+		float tMaxX = Raycast.intbound(origin.x, dx);
+		float tMaxY = Raycast.intbound(origin.y, dy);
+		float tMaxZ = Raycast.intbound(origin.z, dz);
+		float tDeltaX = stepX / dx;
+		float tDeltaY = stepY / dy;
+		float tDeltaZ = stepZ / dz;
+		Vector3 face = Vector3.zero;
+		if (dx == 0f && dy == 0f && dz == 0f)
 		{
 			UnityEngine.Debug.Log("Direction is zero vector");
 			return null;
 		}
-		rad /= Mathf.Sqrt(x * x + y * y + z * z);
+		rad /= Mathf.Sqrt(dx * dx + dy * dy + dz * dz);
 		bool hit = false;
 		for (;;)
 		{
-			if (num7 < num8)
+			if (tMaxX < tMaxY)
 			{
-				if (num7 < num9)
+				if (tMaxX < tMaxZ)
 				{
-					if (num7 > rad)
+					if (tMaxX > rad)
 					{
 						break;
 					}
-					num += num4;
-					num7 += num10;
-					zero.x = (float)(-(float)num4);
-					zero.y = 0f;
-					zero.z = 0f;
+					x += stepX;
+					tMaxX += tDeltaX;
+					face.x = -stepX;
+					face.y = 0f;
+					face.z = 0f;
 				}
 				else
 				{
-					if (num9 > rad)
+					if (tMaxZ > rad)
 					{
 						break;
 					}
-					num3 += num6;
-					num9 += num12;
-					zero.x = 0f;
-					zero.y = 0f;
-					zero.z = (float)(-(float)num6);
+					z += stepZ;
+					tMaxZ += tDeltaZ;
+					face.x = 0f;
+					face.y = 0f;
+					face.z = -stepZ;
 				}
 			}
-			else if (num8 < num9)
+			else if (tMaxY < tMaxZ)
 			{
-				if (num8 > rad)
+				if (tMaxY > rad)
 				{
 					break;
 				}
-				num2 += num5;
-				num8 += num11;
-				zero.x = 0f;
-				zero.y = (float)(-(float)num5);
-				zero.z = 0f;
+				y += stepY;
+				tMaxY += tDeltaY;
+				face.x = 0f;
+				face.y = -stepY;
+				face.z = 0f;
 			}
 			else
 			{
-				if (num9 > rad)
+				if (tMaxZ > rad)
 				{
 					break;
 				}
-				num3 += num6;
-				num9 += num12;
-				zero.x = 0f;
-				zero.y = 0f;
-				zero.z = (float)(-(float)num6);
+				z += stepZ;
+				tMaxZ += tDeltaZ;
+				face.x = 0f;
+				face.y = 0f;
+				face.z = -stepZ;
 			}
-			if (World.GetBlock(num, num2, num3).raycastSolid)
+			if (World.GetBlock(x, y, z).raycastSolid)
 			{
-				Raycast raycast2 = Raycast.LineSegmentBoxIntersection(origin, dir.normalized, new Vector3((float)num, (float)num2, (float)num3), World.GetBlock(num, num2, num3).raycastBounds);
-				if (raycast2.hit)
+				Raycast cast = Raycast.LineSegmentBoxIntersection(origin, dir.normalized, new Vector3(x, y, z), World.GetBlock(x, y, z).raycastBounds);
+				if (cast.hit)
 				{
-					if (raycast2.distance > rad)
+					if (cast.distance > rad)
 					{
-						raycast2.hit = false;
+						cast.hit = false;
 					}
-					return raycast2;
+					return cast;
 				}
 			}
 		}
-		return new Raycast(zero, new Vector3((float)num, (float)num2, (float)num3), hit);
+		return new Raycast(face, new Vector3(x, y, z), hit);
 	}
 
 
