@@ -41,23 +41,23 @@ public class Player : Entity
 		this.movement = Vector2.zero;
 		if (!Controls.fullInvOpen)
 		{
-			RectTransform rectTransform = (RectTransform)Test.sDPadBackground.transform;
-			Vector2 vector = Camera.main.ScreenToViewportPoint(rectTransform.position);
-			Vector2 vector2 = rectTransform.sizeDelta / 600f;
-			vector2.x /= Camera.main.aspect;
-			Vector2 vector3 = vector - vector2 / 2f;
-			Vector2 vector4 = Camera.main.ScreenToViewportPoint(Input.mousePosition);
-			Vector2 vector5 = vector4 - vector3;
-			Vector2 vector6 = new Vector2(vector5.x / vector2.x, vector5.y / vector2.y);
+			RectTransform dPadRect = (RectTransform)Test.sDPadBackground.transform;
+			Vector2 dPadCenter = Camera.main.ScreenToViewportPoint(dPadRect.position);
+			Vector2 dPadSize = dPadRect.sizeDelta / 600f;
+			dPadSize.x /= Camera.main.aspect;
+			Vector2 dPadMin = dPadCenter - dPadSize / 2f;
+			Vector2 mousePos = Camera.main.ScreenToViewportPoint(Input.mousePosition);
+			Vector2 mouseOffset = mousePos - dPadMin;
+			Vector2 mouseOnDPad = new Vector2(mouseOffset.x / dPadSize.x, mouseOffset.y / dPadSize.y);
 			if (Application.platform == RuntimePlatform.WindowsEditor)
 			{
 				Player.debugText = "Debug - Windows" + Environment.NewLine;
 				Player.debugText = Player.debugText + this.pos + Environment.NewLine;
 				if (Input.GetMouseButton(0))
 				{
-					Vector2 normalized = (vector6 - new Vector2(0.5f, 0.5f)).normalized;
-					this.movement.x = normalized.x * Mathf.Cos(-this.yaw) - normalized.y * Mathf.Sin(-this.yaw);
-					this.movement.y = normalized.x * Mathf.Sin(-this.yaw) + normalized.y * Mathf.Cos(-this.yaw);
+					Vector2 direction = (mouseOnDPad - new Vector2(0.5f, 0.5f)).normalized;
+					this.movement.x = direction.x * Mathf.Cos(-this.yaw) - direction.y * Mathf.Sin(-this.yaw);
+					this.movement.y = direction.x * Mathf.Sin(-this.yaw) + direction.y * Mathf.Cos(-this.yaw);
 				}
 			}
 			for (int i = 0; i < Input.touchCount; i++)
@@ -67,62 +67,62 @@ public class Player : Entity
 				{
 					Player.startTouchPoses[touch.fingerId] = Camera.main.ScreenToViewportPoint(touch.position);
 				}
-				Vector2 vector7 = Camera.main.ScreenToViewportPoint(touch.position);
-				Vector2 vector8 = vector7 - vector3;
-				Vector2 vector9 = new Vector2(vector8.x / vector2.x, vector8.y / vector2.y);
-				Vector2 vector10 = Player.startTouchPoses[touch.fingerId];
-				Vector2 vector11 = vector10 - vector3;
-				Vector2 vector12 = new Vector2(vector11.x / vector2.x, vector11.y / vector2.y);
-				if (vector12.x >= 0f && vector12.y >= 0f && vector12.x <= 1f && vector12.y <= 1f)
+				Vector2 touchPos = Camera.main.ScreenToViewportPoint(touch.position);
+				Vector2 touchOffset = touchPos - dPadMin;
+				Vector2 touchOnDPad = new Vector2(touchOffset.x / dPadSize.x, touchOffset.y / dPadSize.y);
+				Vector2 startPos = Player.startTouchPoses[touch.fingerId];
+				Vector2 startOffset = startPos - dPadMin;
+				Vector2 startOnDPad = new Vector2(startOffset.x / dPadSize.x, startOffset.y / dPadSize.y);
+				if (startOnDPad.x >= 0f && startOnDPad.y >= 0f && startOnDPad.x <= 1f && startOnDPad.y <= 1f)
 				{
-					bool flag = vector9.x <= 0.33333334f;
-					bool flag2 = vector9.x >= 0.6666667f;
-					bool flag3 = vector9.y <= 0.33333334f;
-					bool flag4 = vector9.y >= 0.6666667f;
-					if (!flag && !flag2 && !flag3 && !flag4)
+					bool inLeftThird = touchOnDPad.x <= 1f / 3;
+					bool inRightThird = touchOnDPad.x >= 2f / 3;
+					bool inBottomThird = touchOnDPad.y <= 1f / 3;
+					bool inTopThird = touchOnDPad.y >= 2f / 3;
+					if (!inLeftThird && !inRightThird && !inBottomThird && !inTopThird)
 					{
 						this.jump = true;
 					}
 					else
 					{
-						Vector2 normalized2 = (vector9 - new Vector2(0.5f, 0.5f)).normalized;
-						this.movement.x = normalized2.x * Mathf.Cos(-this.yaw) - normalized2.y * Mathf.Sin(-this.yaw);
-						this.movement.y = normalized2.x * Mathf.Sin(-this.yaw) + normalized2.y * Mathf.Cos(-this.yaw);
+						Vector2 direction = (touchOnDPad - new Vector2(0.5f, 0.5f)).normalized;
+						this.movement.x = direction.x * Mathf.Cos(-this.yaw) - direction.y * Mathf.Sin(-this.yaw);
+						this.movement.y = direction.x * Mathf.Sin(-this.yaw) + direction.y * Mathf.Cos(-this.yaw);
 					}
 				}
 				else
 				{
-					bool flag5 = false;
+					bool onOtherUI = false;
 					for (int j = 0; j < Test.sOtherUISolids.Length; j++)
 					{
-						GameObject gameObject = Test.sOtherUISolids[j];
-						if (gameObject != null)
+						GameObject solid = Test.sOtherUISolids[j];
+						if (solid != null)
 						{
-							RectTransform rectTransform2 = (RectTransform)gameObject.transform;
-							Vector2 vector13 = Camera.main.ScreenToViewportPoint(rectTransform2.position);
-							Vector2 vector14 = rectTransform2.sizeDelta / 600f;
-							vector14.x /= Camera.main.aspect;
-							Vector2 vector15 = vector13 - vector14 / 2f;
-							Vector2 vector16 = vector13 + vector14 / 2f;
-							if (vector10.x >= vector15.x && vector10.y >= vector15.y && vector10.x <= vector16.x && vector10.y <= vector16.y)
+							RectTransform solidRect = (RectTransform)solid.transform;
+							Vector2 solidCenter = Camera.main.ScreenToViewportPoint(solidRect.position);
+							Vector2 solidSize = solidRect.sizeDelta / 600f;
+							solidSize.x /= Camera.main.aspect;
+							Vector2 solidMin = solidCenter - solidSize / 2f;
+							Vector2 solidMax = solidCenter + solidSize / 2f;
+							if (startPos.x >= solidMin.x && startPos.y >= solidMin.y && startPos.x <= solidMax.x && startPos.y <= solidMax.y)
 							{
-								flag5 = true;
+								onOtherUI = true;
 								break;
 							}
 						}
 					}
-					if (!flag5 && touch.phase == TouchPhase.Ended && (vector10 - vector7).magnitude < 0.03f)
+					if (!onOtherUI && touch.phase == TouchPhase.Ended && (startPos - touchPos).magnitude < 0.03f)
 					{
 						Controls.UseItem(Player.startTouchPoses[touch.fingerId]);
 					}
-					Vector2 vector17 = touch.deltaPosition / (float)Screen.width * Controls.lookSensitivity;
-					this.yaw += vector17.x;
-					this.pitch -= vector17.y;
+					Vector2 look = touch.deltaPosition / Screen.width * Controls.lookSensitivity;
+					this.yaw += look.x;
+					this.pitch -= look.y;
 				}
 			}
 		}
-		this.pitch = Mathf.Clamp(this.pitch, -1.57079637f, 1.57079637f);
-		Test.sView.transform.eulerAngles = new Vector3(this.pitch, this.yaw, 0f) / 3.14159274f * 180f;
+		this.pitch = Mathf.Clamp(this.pitch, -Mathf.PI / 2, Mathf.PI / 2);
+		Test.sView.transform.eulerAngles = new Vector3(this.pitch, this.yaw, 0f) / Mathf.PI * 180f;
 		if (Input.GetKey(KeyCode.UpArrow))
 		{
 			this.pitch -= 2f * Time.deltaTime;
