@@ -43,41 +43,41 @@ public class Test : MonoBehaviour
 		Test.sView = this.view;
 		Test.sDPadBackground = this.DPadBackround;
 		Test.sOtherUISolids = this.OtherUISolids;
-		RectTransform rectTransform = (RectTransform)this.SlotsContainerObject.transform;
-		RectTransform rectTransform2 = (RectTransform)this.SlotsInnerObject.transform;
-		RectTransform rectTransform3 = (RectTransform)this.SlotPrefab.transform;
-		float num = rectTransform.rect.width + 2f - 1f;
-		float num2 = rectTransform3.sizeDelta.x + 1f;
-		float num3 = rectTransform3.sizeDelta.y + 1f;
-		int num4 = Mathf.FloorToInt(num / num2);
-		float num5 = num - 5f - ((float)num4 * num2 - 1f);
-		float num6 = num5 / (float)(num4 - 1);
-		float num7 = num2 + num6;
-		int num8 = Mathf.CeilToInt((float)Test.minSlots / (float)num4);
-		int num9 = num4 * num8;
-		Inventory.invSlots = new GameObject[Test.slotIDOffset + num9];
+		RectTransform containerRect = (RectTransform)this.SlotsContainerObject.transform;
+		RectTransform innerRect = (RectTransform)this.SlotsInnerObject.transform;
+		RectTransform slotRect = (RectTransform)this.SlotPrefab.transform;
+		float containerWidth = containerRect.rect.width + 2f - 1f;
+		float slotWidth = slotRect.sizeDelta.x + 1f;
+		float slotHeight = slotRect.sizeDelta.y + 1f;
+		int columns = Mathf.FloorToInt(containerWidth / slotWidth);
+		float spareWidth = containerWidth - 5f - (columns * slotWidth - 1f);
+		float gap = spareWidth / (columns - 1);
+		float columnStep = slotWidth + gap;
+		int rows = Mathf.CeilToInt((float)Test.minSlots / columns);
+		int slotCount = columns * rows;
+		Inventory.invSlots = new GameObject[Test.slotIDOffset + slotCount];
 		for (int i = 0; i < this.HotbarObjects.Length; i++)
 		{
 			Inventory.invSlots[i] = this.HotbarObjects[i];
 		}
-		float num10 = 4f + (float)num8 * num3;
-		for (int j = 0; j < num8; j++)
+		float innerHeight = 4f + rows * slotHeight;
+		for (int j = 0; j < rows; j++)
 		{
-			float num11 = num10 - (float)j * num3 - num2 - 4f;
-			for (int k = 0; k < num4; k++)
+			float y = innerHeight - j * slotHeight - slotWidth - 4f;
+			for (int k = 0; k < columns; k++)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.SlotPrefab, new Vector3(0f, 0f, 0f), Quaternion.identity);
-				gameObject.transform.SetParent(this.SlotsInnerObject.transform);
-				RectTransform rectTransform4 = (RectTransform)gameObject.transform;
-				float num12 = 2f + (float)k * num7 - num / 2f + num2 / 2f;
-				rectTransform4.localPosition = new Vector3(num12, num11, 0f);
-				rectTransform4.localScale = new Vector3(1f, 1f, 1f);
+				GameObject slot = UnityEngine.Object.Instantiate<GameObject>(this.SlotPrefab, Vector3.zero, Quaternion.identity);
+				slot.transform.SetParent(this.SlotsInnerObject.transform);
+				RectTransform slotTransform = (RectTransform)slot.transform;
+				float x = 2f + k * columnStep - containerWidth / 2f + slotWidth / 2f;
+				slotTransform.localPosition = new Vector3(x, y, 0f);
+				slotTransform.localScale = new Vector3(1f, 1f, 1f);
 				Test.slotIDOffset++;
-				Inventory.invSlots[Test.slotIDOffset - 1] = gameObject;
-				gameObject.name = Test.slotIDOffset.ToString();
+				Inventory.invSlots[Test.slotIDOffset - 1] = slot;
+				slot.name = Test.slotIDOffset.ToString();
 			}
 		}
-		rectTransform2.sizeDelta = new Vector2(rectTransform2.sizeDelta.x, num10);
+		innerRect.sizeDelta = new Vector2(innerRect.sizeDelta.x, innerHeight);
 		Crafting.CraftingList = this.CraftingList;
 		Inventory.UpdateInvSlots();
 		Crafting.Init();
