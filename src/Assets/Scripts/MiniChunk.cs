@@ -85,27 +85,27 @@ public class MiniChunk {
 							thisBlock.SpecialDraw();
 							continue;
 						}
-						blockTop=chunk.GetBlock(cx,cy-1,cz);
-						blockBottom=chunk.GetBlock(cx,cy+1,cz);
-						blockLeft=onAnyBorder ? World.GetBlock(wx-1,wy,wz) : Block.fromID[chunk.blocks[cx-1,cy,cz]];
-						blockRight=onAnyBorder ? World.GetBlock(wx+1,wy,wz) : Block.fromID[chunk.blocks[cx+1,cy,cz]];
-						blockBack=onAnyBorder ? World.GetBlock(wx,wy,wz-1) : Block.fromID[chunk.blocks[cx,cy,cz-1]];
-						blockFront=onAnyBorder ? World.GetBlock(wx,wy,wz+1) : Block.fromID[chunk.blocks[cx,cy,cz+1]];
+						blockBottom=chunk.GetBlock(cx,cy-1,cz);
+						blockTop=chunk.GetBlock(cx,cy+1,cz);
+						blockRight=onAnyBorder ? World.GetBlock(wx-1,wy,wz) : Block.fromID[chunk.blocks[cx-1,cy,cz]];
+						blockLeft=onAnyBorder ? World.GetBlock(wx+1,wy,wz) : Block.fromID[chunk.blocks[cx+1,cy,cz]];
+						blockFront=onAnyBorder ? World.GetBlock(wx,wy,wz-1) : Block.fromID[chunk.blocks[cx,cy,cz-1]];
+						blockBack=onAnyBorder ? World.GetBlock(wx,wy,wz+1) : Block.fromID[chunk.blocks[cx,cy,cz+1]];
 						if(thisBlock.drawMethod==DrawMethod.Flattened){
 							drawTop=true;
-							drawLeft=blockRight.height<thisBlock.height;
-							drawRight=blockLeft.height<thisBlock.height;
-							drawBack=blockFront.height<thisBlock.height;
-							drawFront=blockBack.height<thisBlock.height;
+							drawLeft=blockLeft.height<thisBlock.height;
+							drawRight=blockRight.height<thisBlock.height;
+							drawBack=blockBack.height<thisBlock.height;
+							drawFront=blockFront.height<thisBlock.height;
 						}
 						else{
-							drawTop=blockBottom.transparent;
-							drawLeft=blockRight.transparent;
-							drawRight=blockLeft.transparent;
-							drawBack=blockFront.transparent;
-							drawFront=blockBack.transparent;
+							drawTop=blockTop.transparent;
+							drawLeft=blockLeft.transparent;
+							drawRight=blockRight.transparent;
+							drawBack=blockBack.transparent;
+							drawFront=blockFront.transparent;
 						}
-						drawBottom=blockTop.transparent;
+						drawBottom=blockBottom.transparent;
 						if(!(drawTop || drawBottom || drawLeft || drawRight || drawBack || drawFront)){
 							continue;
 						}
