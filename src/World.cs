@@ -414,15 +414,15 @@ public class World
                     continue;
                 }
 
-                var minMiniX = Mathf.Max(0, Mathf.FloorToInt((float)(x - chunk.worldX - 1)) / MiniChunk.miniChunkSize);
+                var minMiniX = Mathf.Max(0, (x - chunk.worldX - 1) / MiniChunk.miniChunkSize);
                 var maxMiniX = Mathf.Min(MiniChunk.miniHorzmax - 1,
-                    Mathf.FloorToInt((float)(endX - chunk.worldX + 1)) / MiniChunk.miniChunkSize);
-                var minMiniY = Mathf.Max(0, Mathf.FloorToInt((float)(y - 1)) / MiniChunk.miniChunkSize);
+                    (endX - chunk.worldX + 1) / MiniChunk.miniChunkSize);
+                var minMiniY = Mathf.Max(0, (y - 1) / MiniChunk.miniChunkSize);
                 var maxMiniY = Mathf.Min(MiniChunk.miniVertmax - 1,
-                    Mathf.FloorToInt((float)(endY + 1)) / MiniChunk.miniChunkSize);
-                var minMiniZ = Mathf.Max(0, Mathf.FloorToInt((float)(z - chunk.worldZ - 1)) / MiniChunk.miniChunkSize);
+                    (endY + 1) / MiniChunk.miniChunkSize);
+                var minMiniZ = Mathf.Max(0, (z - chunk.worldZ - 1) / MiniChunk.miniChunkSize);
                 var maxMiniZ = Mathf.Min(MiniChunk.miniHorzmax - 1,
-                    Mathf.FloorToInt((float)(endZ - chunk.worldZ + 1)) / MiniChunk.miniChunkSize);
+                    (endZ - chunk.worldZ + 1) / MiniChunk.miniChunkSize);
                 var remaining = new List<MiniChunk>(chunk.minis);
                 for (var k = minMiniX; k <= maxMiniX; k++)
                 {

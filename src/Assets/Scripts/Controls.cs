@@ -92,7 +92,7 @@ public class Controls : MonoBehaviour {
 			int blocky = hitblocky + (int) cast.face.y;
 			int blockz = hitblockz + (int) cast.face.z;
 
-			Block hitblock = World.GetBlock((int) hitblockx, (int) hitblocky, (int) hitblockz);
+			Block hitblock = World.GetBlock(hitblockx, hitblocky, hitblockz);
 			Block block = null;
 			if (Inventory.order.Count > 0) {
 				block = Inventory.order[0];
@@ -100,7 +100,7 @@ public class Controls : MonoBehaviour {
 			if (block != null && block.canUse) {
 				if(block.isPickaxe) {
 					if(breakBlockCooldown <= 0) {
-						int[] result = World.BreakBlock((int) hitblockx, (int) hitblocky, (int) hitblockz);
+						int[] result = World.BreakBlock(hitblockx, hitblocky, hitblockz);
 						int broken = result[0];
 						if(broken > 0) {
 							int amount = Inventory.GetAmount(hitblock);
