@@ -23,12 +23,12 @@ public class Inventory {
     }
 
     public static int GetAmount(Block type) {
-        return quantities[(int)type.id];
+        return quantities[type.id];
     }
 
     public static void SetAmountRaw(Block type, int amount) {
         //does not update UI
-        quantities[(int)type.id] = amount;
+        quantities[type.id] = amount;
         if (amount <= 0) {
             order.Remove(type);
         } else {
@@ -62,11 +62,11 @@ public class Inventory {
     public static void UpdateInvSlots() {
         List<ItemStack> list = GetItems();
         for (int i = 0; i < invSlots.Length; i++) {
-            GameObject inventory = invSlots[i];
+            GameObject slot = invSlots[i];
 
-            GameObject Name = inventory.transform.Find("Name").gameObject;
-            GameObject Amount = inventory.transform.Find("Amount").gameObject;
-            GameObject Image = inventory.transform.Find("Image").gameObject;
+            GameObject nameObject = slot.transform.Find("Name").gameObject;
+            GameObject amountObject = slot.transform.Find("Amount").gameObject;
+            GameObject imageObject = slot.transform.Find("Image").gameObject;
             
             
             string blockName = String.Empty;
@@ -84,10 +84,10 @@ public class Inventory {
                 color = Color.white;
             }
             
-            Name.GetComponent<Text>().text = blockName;
-            Amount.GetComponent<Text>().text = amount;
-            Image.GetComponent<Image>().sprite = icon;
-            Image.GetComponent<Image>().color = color;
+            nameObject.GetComponent<Text>().text = blockName;
+            amountObject.GetComponent<Text>().text = amount;
+            imageObject.GetComponent<Image>().sprite = icon;
+            imageObject.GetComponent<Image>().color = color;
 
             //only refresh crafting shit here since this is called whenever invntory is opened or closed or actually manipulated
             if (Controls.fullInvOpen) {

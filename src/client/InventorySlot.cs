@@ -5,8 +5,7 @@ using UnityEngine.SceneManagement;
 public class InventorySlot : MonoBehaviour {
 
 	public void SlotSelected() {
-		string name = gameObject.name;
-		int block = int.Parse(name);
-		Controls.InventorySelect(block);
+		int index = int.Parse(gameObject.name);
+		Controls.InventorySelect(index);
 	}
 }

@@ -30,11 +30,11 @@ public class Loading : MonoBehaviour {
         LoadingDotsObject.transform.localPosition = new Vector2((viewXSize - 1) * -25f / 2, -70);
         LoadingDots = new GameObject[viewXSize];
         for (int a = 0; a < LoadingDots.Length; a++) {
-        	GameObject Dot = (GameObject)Instantiate(LoadingDotPrefab, Vector3.zero, Quaternion.identity);
-	        Dot.transform.SetParent(LoadingDotsObject.transform);
-	        RectTransform rectTransform = (RectTransform) Dot.transform;
+        	GameObject dot = Instantiate(LoadingDotPrefab, Vector3.zero, Quaternion.identity);
+	        dot.transform.SetParent(LoadingDotsObject.transform);
+	        RectTransform rectTransform = (RectTransform) dot.transform;
 	        rectTransform.localPosition = new Vector2(a * 25, 0);
-        	LoadingDots[a] = Dot;
+        	LoadingDots[a] = dot;
         }
     }
 
