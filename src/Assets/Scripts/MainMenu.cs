@@ -62,7 +62,7 @@ public class MainMenu : MonoBehaviour {
 		fileGeneral = filePath + fileGeneralName;
 		tempFile = filePath + tempFileName;
 
-		long c1 = MainMenu.TimeMillis ();
+		long time = MainMenu.TimeMillis ();
 
 		blockTextures = TexturesMaterial;
 		cloudTextures = TexturesClouds;
@@ -91,7 +91,7 @@ public class MainMenu : MonoBehaviour {
 		World.chunks [1, 1].CalculateHeightMap ();
 		chunk.BuildFaces (true);
 		Chunk.CombineUncombinedChunks ();
-		Debug.Log ("" + (MainMenu.TimeMillis () - c1) + "ms to prepare main menu chunk.");
+		Debug.Log ("" + (MainMenu.TimeMillis () - time) + "ms to prepare main menu chunk.");
 
 		if (File.Exists (fileGeneral)) {
 			timeBeforeAdRemoval = BitConverter.ToSingle (File.ReadAllBytes (fileGeneral), 0);
@@ -130,12 +130,12 @@ public class MainMenu : MonoBehaviour {
 
 	void OnPostRender() {
 		blockTextures.SetPass (0);
-		Chunk h = World.chunks [1, 1];
-		Graphics.DrawMeshNow (h.mesh, new Vector3 (0, 0, 0), Quaternion.identity);
+		Chunk chunk = World.chunks [1, 1];
+		Graphics.DrawMeshNow (chunk.mesh, Vector3.zero, Quaternion.identity);
 		float calcX = 8.5f - Mathf.Sin (mainmenuChunkSpin) * 20f;
 		float calcZ = 8.5f - Mathf.Cos (mainmenuChunkSpin) * 20f;
 		Camera.main.transform.position = new Vector3 (calcX, Camera.main.transform.position.y, calcZ);
-		Camera.main.transform.eulerAngles = new Vector3 (Camera.main.transform.eulerAngles.x, mainmenuChunkSpin/3.1415926535f*180f, Camera.main.transform.eulerAngles.z);
+		Camera.main.transform.eulerAngles = new Vector3 (Camera.main.transform.eulerAngles.x, mainmenuChunkSpin/Mathf.PI*180f, Camera.main.transform.eulerAngles.z);
 
 		cloudTextures.SetPass (0);
 		Clouds.Draw ();
@@ -184,9 +184,9 @@ public class MainMenu : MonoBehaviour {
 		lock (saveGameLock) {
 			if (!savingGame) {
 				savingGame = true;
-				Thread sgT = new Thread (DoActualSaveGame);
-				sgT.Priority = System.Threading.ThreadPriority.Lowest;
-				sgT.Start (Serialize ());
+				Thread saveThread = new Thread (DoActualSaveGame);
+				saveThread.Priority = System.Threading.ThreadPriority.Lowest;
+				saveThread.Start (Serialize ());
 				return true;
 			} else {
 				Debug.Log ("Couldn't save game, game already saving!");
