@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// One test a job of shared/DESIGN.md, in the order a player meets them.
+// One test for each thing the game does, in the order a player meets them.
 public partial class GameTests {
 	[Fact]
 	public void J01_MenuShowsAFloatingIslandWithATreeCircledByTheCamera() {

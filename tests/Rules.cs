@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The rules that the jobs rest on, related cases grouped; they run after the jobs, in the game scene.
+// The rules the game rests on: raycasts, placing and breaking, landing and stepping, faces, touch; they run after the tests of Jobs.cs, in the game scene.
 public partial class GameTests {
 	static int Triangles(Chunk chunk) {
 		return chunk.mesh.triangles.Length / 3;
