@@ -156,21 +156,19 @@ public class World
         {
             var x2 = x + i;
             var y2 = height + y;
-            var bz = z;
-            if (GetBlock(x2, y2, bz) == Block.AIR)
+            if (GetBlock(x2, y2, z) == Block.AIR)
             {
-                SetBlockRaw(x2, y2, bz, leaf);
+                SetBlockRaw(x2, y2, z, leaf);
             }
         }
 
         for (var i = -1; i <= 1; i++)
         {
-            var bx = x;
             var by = height + y;
             var z2 = z + i;
-            if (GetBlock(bx, by, z2) == Block.AIR)
+            if (GetBlock(x, by, z2) == Block.AIR)
             {
-                SetBlockRaw(bx, by, z2, leaf);
+                SetBlockRaw(x, by, z2, leaf);
             }
         }
     }
