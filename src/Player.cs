@@ -196,7 +196,7 @@ public class Player : Entity
 
 	private void OnGUI()
 	{
-		GUI.Label(new Rect(5f, 5f, (float)Screen.width, (float)Screen.height), Player.debugText);
+		GUI.Label(new Rect(5f, 5f, Screen.width, Screen.height), Player.debugText);
 	}
 
 
